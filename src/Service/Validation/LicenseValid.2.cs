@@ -1,0 +1,13 @@
+namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Validation
+{
+    internal class LicenseValid
+    {
+        /// <summary>
+        /// Returns true on every call.
+        /// </summary>
+        internal static bool IsLicenseValid()
+        {
+            return true;
+        }
+    }
+}
