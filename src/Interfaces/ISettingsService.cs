@@ -1,0 +1,7 @@
+namespace Resto.Front.Api.ExciseStampControlPlugin.Interfaces
+{
+    internal interface ISettingsService
+    {
+        int DaysForCheckingExciseStamps { get; }
+    }
+}
