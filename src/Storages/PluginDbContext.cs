@@ -80,6 +80,8 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
         {
             SetProviderServices("System.Data.SqlServerCe.4.0",
                 System.Data.Entity.SqlServerCompact.SqlCeProviderServices.Instance);
+            SetProviderFactory("System.Data.SqlServerCe.4.0", System.Data.SqlServerCe.SqlCeProviderFactory.Instance);
+            SetDefaultConnectionFactory(new System.Data.Entity.Infrastructure.SqlCeConnectionFactory("System.Data.SqlServerCe.4.0"));
         }
     }
 }
