@@ -44,14 +44,15 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
         }
 
         /// <summary>
-        /// Disposing the provider disposes the singletons it created; any exception is swallowed,
-        /// so Dispose never throws.
+        /// Disposing the provider disposes the singletons it created, asynchronously so that
+        /// Subscription, an IAsyncDisposable, is released too; any exception is swallowed, so
+        /// Dispose never throws.
         /// </summary>
         public void Dispose()
         {
             try
             {
-                ServiceHost?.Dispose();
+                ServiceHost?.DisposeAsync().AsTask().GetAwaiter().GetResult();
             }
             catch (Exception)
             {
