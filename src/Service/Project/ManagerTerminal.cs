@@ -28,14 +28,14 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
         }
 
         /// <summary>
-        /// Entry point for both the pre-cheque check and the printed-cheque record. A null receipt
-        /// is only logged, so the payment is not blocked.
+        /// Entry point for both the pre-cheque check and the printed-cheque record. A null receipt,
+        /// or one without stamped items, is only logged, so the payment is not blocked.
         /// </summary>
         public void ProcessExciseStamp(OrderReceipt orderReceipt, TypeBefore typeBefore, IViewManager vm, bool isRefund = false)
         {
-            if (orderReceipt == null)
+            if (orderReceipt == null || orderReceipt.Items.Count == 0)
             {
-                _log.DebugWarn("orderReceipt is null");
+                _log.DebugWarn("orderReceipt is null or has no items");
                 return;
             }
 
