@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
@@ -72,7 +73,7 @@ namespace Example
         /// <summary>
         /// Prints a cheque of the order; each item is PRODUCT:STAMP[,STAMP...][:CODE].
         /// </summary>
-        private static void Print(FrontHost host, string order, string pastOrder, System.Collections.Generic.IEnumerable<string> items)
+        private static void Print(FrontHost host, string order, string pastOrder, IEnumerable<string> items)
         {
             host.GetOrder(WordId(order), order);
             var chequeTask = new ChequeTask { OrderId = WordId(order), IsRefund = pastOrder != null };
@@ -86,7 +87,7 @@ namespace Example
                     CommodityCode = parts.Length > 2 ? parts[2] : null,
                     UkraineChequeSaleData = new UkraineChequeSaleData
                     {
-                        MarkingCodes = parts.Length > 1 ? parts[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList() : new System.Collections.Generic.List<string>()
+                        MarkingCodes = parts.Length > 1 ? parts[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList() : new List<string>()
                     }
                 });
             }
