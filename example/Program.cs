@@ -75,8 +75,7 @@ namespace Example
         /// </summary>
         private static void Print(FrontHost host, string order, string pastOrder, IEnumerable<string> items)
         {
-            host.GetOrder(WordId(order), order);
-            var chequeTask = new ChequeTask { OrderId = WordId(order), IsRefund = pastOrder != null };
+            var chequeTask = new ChequeTask { OrderId = host.GetOrder(WordId(order), order).Id, IsRefund = pastOrder != null };
             foreach (var item in items)
             {
                 var parts = item.Split(':');

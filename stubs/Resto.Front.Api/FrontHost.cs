@@ -27,14 +27,10 @@ namespace Resto.Front.Api.Host
         private readonly string _dataFolder;
         private readonly TextWriter _output;
         private readonly List<IChequeTaskProcessor> _processors = new List<IChequeTaskProcessor>();
-        private readonly Dictionary<string, Func<(byte[] data, string name, int moduleId, Guid terminalId), byte[]>> _operations =
-            new Dictionary<string, Func<(byte[] data, string name, int moduleId, Guid terminalId), byte[]>>();
-        private readonly Notification<(CultureInfo culture, CultureInfo uiCulture)> _cultureChanged =
-            new Notification<(CultureInfo culture, CultureInfo uiCulture)>();
+        private readonly Dictionary<string, Func<(byte[] data, string name, int moduleId, Guid terminalId), byte[]>> _operations = new();
+        private readonly Notification<(CultureInfo culture, CultureInfo uiCulture)> _cultureChanged = new();
         private readonly Notification<(IOrder order, IReadOnlyCollection<IOrderRootItem> items, IReadOnlyCollection<IOrderCompoundItemComponent> components,
-            IReadOnlyCollection<IOrderModifierItem> modifiers, IUser user, IViewManager viewManager)> _beforeAddOrderItems =
-            new Notification<(IOrder order, IReadOnlyCollection<IOrderRootItem> items, IReadOnlyCollection<IOrderCompoundItemComponent> components,
-                IReadOnlyCollection<IOrderModifierItem> modifiers, IUser user, IViewManager viewManager)>();
+            IReadOnlyCollection<IOrderModifierItem> modifiers, IUser user, IViewManager viewManager)> _beforeAddOrderItems = new();
         private readonly Dictionary<Guid, Order> _orders = new Dictionary<Guid, Order>();
         private IFrontPlugin _plugin;
         private bool _shutdownRequested;
