@@ -61,6 +61,17 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Tests
         }
 
         [Fact]
+        [Trait("Category", "Register")]
+        public void SaveAndDeleteSendersReportTheMainTerminalsDoneWork()
+        {
+            var operation = new ExternalOperation(new PluginContextWrapper(), new Storage(new PluginContextWrapper(), new SettingsService()));
+            var receipt = OrderReceipt.Create(Guid.NewGuid(), DateTime.Now, new[] { ReceiptItem.Create(Guid.NewGuid(), Unique("S"), "Vodka", DateTime.Now) });
+
+            Assert.True(operation.SaveInMainTerminalDbSender(receipt));
+            Assert.True(operation.DeleteInMainTerminalDbSender(receipt));
+        }
+
+        [Fact]
         public void ListenersAnswerAJsonNullPayloadNegatively()
         {
             Assert.False(Call<ResultTermina>("HasAnotherTerminalExciseStamp").IsError);

@@ -157,8 +157,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             }
 
             _log.FinishMethod();
-            // Replies false even after deleting, so the sender's result does not show success.
-            return BitConverter.GetBytes(dataIsSaving);
+            return BitConverter.GetBytes(true);
         }
 
         /// <summary>
@@ -189,8 +188,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             }
 
             _log.FinishMethod();
-            // Replies false even after saving, as in the delete listener.
-            return BitConverter.GetBytes(dataIsSaving);
+            return BitConverter.GetBytes(true);
         }
     }
 }

@@ -261,7 +261,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
 
             _storage.Delete(orderItems);
             _log.FinishMethod();
-            return BitConverter.GetBytes(dataIsDeleting);
+            return BitConverter.GetBytes(true);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             _storage.SaveOrUpdate(orderItems);
 
             _log.FinishMethod();
-            return BitConverter.GetBytes(dataIsSaving);
+            return BitConverter.GetBytes(true);
         }
     }
 }

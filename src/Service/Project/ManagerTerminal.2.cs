@@ -145,7 +145,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
 
             if (typeBefore == TypeBefore.AddOrderItem)
             {
-                // The save result is ignored, since the listener always replies false.
+                // The save result is ignored.
                 _externalOperation.SaveInMainTerminalDbSender(orderItems);
             }
 
