@@ -80,7 +80,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
             lock (_lock)
             {
                 namesSameExcisesStamp = string.Empty;
-                var periodTo = receiptItems.FirstOrDefault().CreatedAt;
+                var periodTo = receiptItems.FirstOrDefault()?.CreatedAt ?? DateTime.Now;
                 var periodFrom = typeByTime == TypeByTime.ByMonth
                     ? DateTime.Now.AddDays(-_settingsService.DaysForCheckingExciseStamps)
                     : DateTime.Now.AddDays(Day);
