@@ -64,8 +64,8 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Tests
         [Trait("Category", "Register")]
         public void SaveAndDeleteSendersReportTheMainTerminalsDoneWork()
         {
-            var operation = new ExternalOperation(new PluginContextWrapper(), new Storage(new PluginContextWrapper(), new SettingsService()));
-            var receipt = OrderReceipt.Create(Guid.NewGuid(), DateTime.Now, new[] { ReceiptItem.Create(Guid.NewGuid(), Unique("S"), "Vodka", DateTime.Now) });
+            var operation = Senders();
+            var receipt = Receipt(Unique("S"));
 
             Assert.True(operation.SaveInMainTerminalDbSender(receipt));
             Assert.True(operation.DeleteInMainTerminalDbSender(receipt));
@@ -85,13 +85,19 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Tests
         public void SendersWhoseCallFailsReturnTheNegativeResult()
         {
             Host.Unload();
-            var operation = new ExternalOperation(new PluginContextWrapper(), new Storage(new PluginContextWrapper(), new SettingsService()));
-            var receipt = OrderReceipt.Create(Guid.NewGuid(), DateTime.Now, new[] { ReceiptItem.Create(Guid.NewGuid(), "S1", "Vodka", DateTime.Now) });
+            var operation = Senders();
+            var receipt = Receipt("S1");
 
             Assert.False(operation.HasAnotherTerminalExciseStampSender(receipt.Items).IsError);
             Assert.False(operation.HasExciseStampForDeletedSender(receipt).IsError);
             Assert.False(operation.SaveInMainTerminalDbSender(receipt));
         }
+
+        private static ExternalOperation Senders() =>
+            new ExternalOperation(new PluginContextWrapper(), new Storage(new PluginContextWrapper(), new SettingsService()));
+
+        private static OrderReceipt Receipt(string stamp) =>
+            OrderReceipt.Create(Guid.NewGuid(), DateTime.Now, new[] { ReceiptItem.Create(Guid.NewGuid(), stamp, "Vodka", DateTime.Now) });
 
         private T Call<T>(string operation)
         {
