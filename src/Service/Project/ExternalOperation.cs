@@ -53,11 +53,11 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             }
             catch (Exception e)
             {
-                _log.DebugWarn($"There is no main terminal", terminal);
-                _log.DebugWarn($"ex", e);
+                _log.DebugWarn("There is no main terminal", terminal);
+                _log.DebugWarn("ex", e);
             }
 
-            _log.FinishMethod($"resultTermina is ", resultTermina);
+            _log.FinishMethod("resultTermina is ", resultTermina);
             // A failed call, a failed parse or a JSON null all end here as a negative
             // ResultTermina rather than an exception.
             return resultTermina ?? ResultTermina.Create(false, string.Empty);
@@ -89,11 +89,11 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             }
             catch (Exception e)
             {
-                _log.DebugWarn($"There is no main terminal", terminal);
-                _log.DebugWarn($"ex", e);
+                _log.DebugWarn("There is no main terminal", terminal);
+                _log.DebugWarn("ex", e);
             }
 
-            _log.FinishMethod($"resultTermina is ", resultTermina);
+            _log.FinishMethod("resultTermina is ", resultTermina);
             return resultTermina ?? ResultTermina.Create(false, string.Empty);
         }
 
@@ -122,12 +122,12 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             hasAnotherTerminalExciseStamp = _storage.HasExciseStampByTime(
                 orderItems,
                 TypeByTime.ByMonth,
-               out var receiptItems);
-            _log.FinishMethod($"hasAnotherTerminalExciseStamp is ", hasAnotherTerminalExciseStamp);
+               out var sameExciseStamps);
+            _log.FinishMethod("hasAnotherTerminalExciseStamp is ", hasAnotherTerminalExciseStamp);
             // ResultTermina travels as UTF-8 JSON, so the sender parses it with the matching
             // DeserializeObject.
             return Encoding.UTF8.GetBytes(
-                JsonConvert.SerializeObject(ResultTermina.Create(hasAnotherTerminalExciseStamp, receiptItems))
+                JsonConvert.SerializeObject(ResultTermina.Create(hasAnotherTerminalExciseStamp, sameExciseStamps))
             );
         }
 
@@ -138,25 +138,25 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             (byte[] data, string name, int moduleId, Guid terminalId) args)
         {
             _log.StartMethod();
-            var hasAnotherTerminalExciseStamp = false;
+            var hasExciseStampForDeleted = false;
 
-            var orderItemsString = Encoding.UTF8.GetString(args.data, 0, args.data.Length);
-            if (orderItemsString == null)
-                return BitConverter.GetBytes(hasAnotherTerminalExciseStamp);
-            var orderItems =
-                JsonConvert.DeserializeObject<OrderReceipt>(orderItemsString);
-            if (orderItems == null)
+            var orderReceiptString = Encoding.UTF8.GetString(args.data, 0, args.data.Length);
+            if (orderReceiptString == null)
+                return BitConverter.GetBytes(hasExciseStampForDeleted);
+            var orderReceipt =
+                JsonConvert.DeserializeObject<OrderReceipt>(orderReceiptString);
+            if (orderReceipt == null)
                 return Encoding.UTF8.GetBytes(
                     JsonConvert.SerializeObject(ResultTermina.Create(false, string.Empty))
                 );
-            hasAnotherTerminalExciseStamp = _storage.HasExciseStampForDeleted(
-                orderItems,
-                out var receiptItems);
-            _log.FinishMethod($"hasAnotherTerminalExciseStamp is ", hasAnotherTerminalExciseStamp);
+            hasExciseStampForDeleted = _storage.HasExciseStampForDeleted(
+                orderReceipt,
+                out var notFoundNames);
+            _log.FinishMethod("hasExciseStampForDeleted is ", hasExciseStampForDeleted);
             // The flag sent back is the negation of what HasExciseStampForDeleted in storage
             // reports.
             return Encoding.UTF8.GetBytes(
-                JsonConvert.SerializeObject(ResultTermina.Create(!hasAnotherTerminalExciseStamp, receiptItems))
+                JsonConvert.SerializeObject(ResultTermina.Create(!hasExciseStampForDeleted, notFoundNames))
             );
         }
 
@@ -168,11 +168,11 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             (byte[] data, string name, int moduleId, Guid terminalId) args)
         {
             _log.StartMethod();
-            var orderItemsString = Encoding.UTF8.GetString(args.data, 0, args.data.Length);
-            if (orderItemsString == null)
+            var orderReceiptString = Encoding.UTF8.GetString(args.data, 0, args.data.Length);
+            if (orderReceiptString == null)
                 return BitConverter.GetBytes(false);
             var orderReceipt =
-                JsonConvert.DeserializeObject<OrderReceipt>(orderItemsString);
+                JsonConvert.DeserializeObject<OrderReceipt>(orderReceiptString);
             if (orderReceipt == null)
                 return BitConverter.GetBytes(false);
             // Without a current id there is nothing to relink, so storage is left untouched.
@@ -209,11 +209,11 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             }
             catch (Exception e)
             {
-                _log.DebugWarn($"There is no main terminal", terminal);
-                _log.DebugWarn($"ex", e);
+                _log.DebugWarn("There is no main terminal", terminal);
+                _log.DebugWarn("ex", e);
             }
 
-            _log.FinishMethod($"dataIsSaving is ", dataIsSaved);
+            _log.FinishMethod("dataIsSaved is ", dataIsSaved);
             return dataIsSaved;
         }
 
@@ -242,24 +242,22 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             (byte[] data, string name, int moduleId, Guid terminalId) args)
         {
             _log.StartMethod();
-            var dataIsDeleting = false;
-
-            var orderItemsString = Encoding.UTF8.GetString(args.data, 0, args.data.Length);
-            if (orderItemsString == null)
+            var orderReceiptString = Encoding.UTF8.GetString(args.data, 0, args.data.Length);
+            if (orderReceiptString == null)
             {
-                _log.DebugWarn($"orderItemsString is null");
-                return BitConverter.GetBytes(dataIsDeleting);
+                _log.DebugWarn("orderReceiptString is null");
+                return BitConverter.GetBytes(false);
             }
 
-            var orderItems =
-                JsonConvert.DeserializeObject<OrderReceipt>(orderItemsString);
-            if (orderItems == null)
+            var orderReceipt =
+                JsonConvert.DeserializeObject<OrderReceipt>(orderReceiptString);
+            if (orderReceipt == null)
             {
-                _log.DebugWarn($"orderItems is null");
-                return BitConverter.GetBytes(dataIsDeleting);
+                _log.DebugWarn("orderReceipt is null");
+                return BitConverter.GetBytes(false);
             }
 
-            _storage.Delete(orderItems);
+            _storage.Delete(orderReceipt);
             _log.FinishMethod();
             return BitConverter.GetBytes(true);
         }
@@ -272,24 +270,22 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
             (byte[] data, string name, int moduleId, Guid terminalId) args)
         {
             _log.StartMethod();
-            var dataIsSaving = false;
-
-            var orderItemsString = Encoding.UTF8.GetString(args.data, 0, args.data.Length);
-            if (orderItemsString == null)
+            var orderReceiptString = Encoding.UTF8.GetString(args.data, 0, args.data.Length);
+            if (orderReceiptString == null)
             {
-                _log.DebugWarn($"orderItemsString is null");
-                return BitConverter.GetBytes(dataIsSaving);
+                _log.DebugWarn("orderReceiptString is null");
+                return BitConverter.GetBytes(false);
             }
 
-            var orderItems =
-                JsonConvert.DeserializeObject<OrderReceipt>(orderItemsString);
-            if (orderItems == null)
+            var orderReceipt =
+                JsonConvert.DeserializeObject<OrderReceipt>(orderReceiptString);
+            if (orderReceipt == null)
             {
-                _log.DebugWarn($"orderItems is null");
-                return BitConverter.GetBytes(dataIsSaving);
+                _log.DebugWarn("orderReceipt is null");
+                return BitConverter.GetBytes(false);
             }
 
-            _storage.SaveOrUpdate(orderItems);
+            _storage.SaveOrUpdate(orderReceipt);
 
             _log.FinishMethod();
             return BitConverter.GetBytes(true);
