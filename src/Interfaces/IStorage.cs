@@ -7,13 +7,13 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Interfaces
 {
     internal interface IStorage
     {
-        void Delete(OrderReceipt orderItem);
+        void Delete(OrderReceipt orderReceipt);
 
-        bool HasExciseStampByTime(IEnumerable<ReceiptItem> receiptItems, TypeByTime typeByTime, out string namesSameExcisesStamp);
+        bool HasExciseStampByTime(IEnumerable<ReceiptItem> receiptItems, TypeByTime typeByTime, out string sameExciseStamps);
 
-        bool HasExciseStampForDeleted(OrderReceipt orderItem, out string notFoundNames);
+        bool HasExciseStampForDeleted(OrderReceipt orderReceipt, out string notFoundNames);
 
-        void SaveOrUpdate(OrderReceipt orderItem);
+        void SaveOrUpdate(OrderReceipt orderReceipt);
 
         void MapPastOrderIdToCurrent(Guid orderId, Guid pastOrderId);
     }

@@ -30,7 +30,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
             _lock = new object();
         }
 
-        public void Delete(OrderReceipt orderItem)
+        public void Delete(OrderReceipt orderReceipt)
         {
             ExecuteDatabaseOperation(() =>
             {
@@ -40,15 +40,15 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
                     // its order was remapped.
                     var existing = db.OrderReceipts
                         .Include(x => x.Items)
-                        .FirstOrDefault(x => x.OrderId == orderItem.OrderId
-                                             || x.MappedOrderId == orderItem.OrderId);
+                        .FirstOrDefault(x => x.OrderId == orderReceipt.OrderId
+                                             || x.MappedOrderId == orderReceipt.OrderId);
 
                     if (existing is null)
                         return;
 
                     // Items are matched by the (ProductName, Barcode) pair; anonymous types
                     // compare by value, so duplicates collapse.
-                    var toRemove = orderItem.Items.Select(x => new { x.ProductName, x.Barcode })
+                    var toRemove = orderReceipt.Items.Select(x => new { x.ProductName, x.Barcode })
                         .ToHashSet();
 
                     var entitiesToRemove = existing.Items
@@ -75,11 +75,11 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
         /// Items lacking a name or barcode are ignored. The output lists barcodes, not names.
         /// </summary>
         public bool HasExciseStampByTime(
-            IEnumerable<ReceiptItem> receiptItems, TypeByTime typeByTime, out string namesSameExcisesStamp)
+            IEnumerable<ReceiptItem> receiptItems, TypeByTime typeByTime, out string sameExciseStamps)
         {
             lock (_lock)
             {
-                namesSameExcisesStamp = string.Empty;
+                sameExciseStamps = string.Empty;
                 var periodTo = receiptItems.FirstOrDefault()?.CreatedAt ?? DateTime.Now;
                 var periodFrom = typeByTime == TypeByTime.ByMonth
                     ? DateTime.Now.AddDays(-_settingsService.DaysForCheckingExciseStamps)
@@ -102,11 +102,10 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
                     .Distinct()
                     .ToList()
                     .Where(barcodes.Contains)
-                    .Select(c => c)
                     .Distinct()
                     .ToList();
 
-                namesSameExcisesStamp = string.Join(", ", alreadyExisting);
+                sameExciseStamps = string.Join(", ", alreadyExisting);
                 return alreadyExisting.Count > 0;
             }
         }
@@ -116,16 +115,16 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
         /// requested (ProductName, Barcode) pair. Otherwise the names of missing products are
         /// returned.
         /// </summary>
-        public bool HasExciseStampForDeleted(OrderReceipt orderItem, out string notFoundNames)
+        public bool HasExciseStampForDeleted(OrderReceipt orderReceipt, out string notFoundNames)
         {
             lock (_lock)
             {
                 notFoundNames = string.Empty;
 
-                var periodTo = orderItem.CreatedAt;
+                var periodTo = orderReceipt.CreatedAt;
                 var periodFrom = DateTime.Now.AddDays(-_settingsService.DaysForCheckingExciseStamps);
 
-                var requestItems = orderItem.Items.Where(x => !string.IsNullOrEmpty(x.ProductName) && !string.IsNullOrEmpty(x.Barcode))
+                var requestItems = orderReceipt.Items.Where(x => !string.IsNullOrEmpty(x.ProductName) && !string.IsNullOrEmpty(x.Barcode))
                    .ToList();
 
                 if (requestItems.Count == 0)
@@ -135,7 +134,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
 
                 var existing = db.OrderReceipts.AsNoTracking()
                     .Include(x => x.Items)
-                    .FirstOrDefault(x => (x.OrderId == orderItem.OrderId || x.MappedOrderId == orderItem.OrderId)
+                    .FirstOrDefault(x => (x.OrderId == orderReceipt.OrderId || x.MappedOrderId == orderReceipt.OrderId)
                                         && x.CreatedAt >= periodFrom && x.CreatedAt < periodTo);
                 if (existing == null)
                     return false;
@@ -157,13 +156,13 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Storages
         /// <summary>
         /// Always inserts; Add marks the receipt and its attached items as new rows.
         /// </summary>
-        public void SaveOrUpdate(OrderReceipt orderItem)
+        public void SaveOrUpdate(OrderReceipt orderReceipt)
         {
             ExecuteDatabaseOperation(() =>
             {
                 using (var db = new PluginDbContext())
                 {
-                    db.OrderReceipts.Add(orderItem);
+                    db.OrderReceipts.Add(orderReceipt);
 
                     db.SaveChanges();
                 }
