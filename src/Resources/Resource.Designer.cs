@@ -20,7 +20,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Resources
 
         internal static string ProductCannotBeAdded => ResourceManager.GetString("ProductCannotBeAdded");
 
-        internal static string ProductWasFoundInTheDatabase => ResourceManager.GetString("ProductWasFoundInTheDatabase");
+        internal static string ProductWasNotFoundInTheDatabase => ResourceManager.GetString("ProductWasNotFoundInTheDatabase");
 
         internal static string ValueCannotBeZero => ResourceManager.GetString("ValueCannotBeZero");
     }

@@ -59,7 +59,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
                 if (!_storage.HasExciseStampForDeleted(orderReceipt, out string msgDeleted))
                 {
                     _log.DebugError($"No such product was found in the database, please check the correctness of the specified excise stamp. {msgDeleted}");
-                    throw new PaymentActionFailedException($"{Resource.ProductWasFoundInTheDatabase} {msgDeleted}");
+                    throw new PaymentActionFailedException($"{Resource.ProductWasNotFoundInTheDatabase} {msgDeleted}");
                 }
 
                 _storage.Delete(orderReceipt);
