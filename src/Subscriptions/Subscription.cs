@@ -27,11 +27,11 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Subscriptions
         private readonly IBeforeAddOrder _beforeAddOrder;
 
         public Subscription(IPluginContextWrapper pluginContextWrapper, IExternalOperation externalOperation, IBeforeAddOrder beforeAddOrder,
-            IChequeTaskProcessor chequeTask)
+            IChequeTaskProcessor chequeTaskProcessor)
         {
             this._pluginContext = pluginContextWrapper;
             this._externalOperation = externalOperation;
-            this._chequeTaskProcessor = chequeTask;
+            this._chequeTaskProcessor = chequeTaskProcessor;
             this._subscriptions = new Stack<IDisposable>();
             _beforeAddOrder = beforeAddOrder;
         }

@@ -62,7 +62,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.ChequeTaskProcessor
             }
             catch (Exception ex)
             {
-                _log.DebugError("BeforeDoChequeActionResult", ex);
+                _log.DebugError("AfterDoChequeAction", ex);
                 // The original exception is logged before rewrapping, because only its message is
                 // carried on.
                 throw new PaymentActionFailedException(ex.Message);

@@ -48,7 +48,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.ItemFactory
                         break;
 
                     default:
-                        throw new System.NotSupportedException(item.GetType().Name + " not supported.");
+                        throw new NotSupportedException(item.GetType().Name + " not supported.");
                 }
 
                 if (ri != null)
@@ -70,7 +70,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.ItemFactory
         {
             _log.StartMethod();
 
-            var orderItem = new List<ReceiptItem>();
+            var receiptItems = new List<ReceiptItem>();
 
             foreach (var saleItem in chequeTask.Sales)
             {
@@ -83,13 +83,13 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Service.ItemFactory
 
                 foreach (var code in saleItem.UkraineChequeSaleData.MarkingCodes)
                 {
-                    orderItem.Add(ReceiptItem.Create(saleItem.ProductId, code, saleItem.Name, DateTime.Now));
+                    receiptItems.Add(ReceiptItem.Create(saleItem.ProductId, code, saleItem.Name, DateTime.Now));
                 }
             }
 
-            _log.FinishMethod("OrderItem is ", orderItem);
+            _log.FinishMethod("ReceiptItems is ", receiptItems);
 
-            return OrderReceipt.Create(chequeTask.OrderId, DateTime.Now, orderItem);
+            return OrderReceipt.Create(chequeTask.OrderId, DateTime.Now, receiptItems);
         }
     }
 }
