@@ -7,6 +7,7 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Subscriptions
     using System.Threading;
     using System.Threading.Tasks;
     using Interfaces;
+    using Service.Project;
     using UI;
 
     /// <summary>
@@ -60,15 +61,15 @@ namespace Resto.Front.Api.ExciseStampControlPlugin.Subscriptions
             this._subscriptions.Push(_pluginContext.OperationService.RegisterChequeTaskProcessor(_chequeTaskProcessor));
             // The name is passed as both arguments. Renaming it changes the identifier the
             // operation is registered under.
-            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation("HasAnotherTerminalExciseStamp", "HasAnotherTerminalExciseStamp",
+            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation(GlobalConst.ExternalOperationServiceNameHasAnotherTerminalExciseStamp, GlobalConst.ExternalOperationServiceNameHasAnotherTerminalExciseStamp,
                  _externalOperation.HasAnotherTerminalExciseStampListener));
-            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation("DeleteInMainTerminalDb", "DeleteInMainTerminalDb",
+            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation(GlobalConst.ExternalOperationNameDeleteInMainTerminalDb, GlobalConst.ExternalOperationNameDeleteInMainTerminalDb,
                 _externalOperation.DeleteInMainTerminalDbListener));
-            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation("SaveInMainTerminalDb", "SaveInMainTerminalDb",
+            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation(GlobalConst.ExternalOperationServiceNameSaveInMainTerminalDb, GlobalConst.ExternalOperationServiceNameSaveInMainTerminalDb,
               this._externalOperation.SaveInMainTerminalDbListener));
-            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation("MapPastOrderIdToCurrentMain", "MapPastOrderIdToCurrentMain",
+            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation(GlobalConst.ExternalMapPastOrderIdToCurrentMainTerminalDb, GlobalConst.ExternalMapPastOrderIdToCurrentMainTerminalDb,
               this._externalOperation.MapPastOrderIdToCurrentListener));
-            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation("HasExciseStampForDeleted", "HasExciseStampForDeleted",
+            this._subscriptions.Push(_pluginContext.OperationService.RegisterExternalOperation(GlobalConst.ExternalOperationServiceNameHasExciseStampForDeleted, GlobalConst.ExternalOperationServiceNameHasExciseStampForDeleted,
               this._externalOperation.HasExciseStampForDeletedListener));
 
             // Re-applies localization whenever the host reports a culture change.
