@@ -4,12 +4,12 @@ using Resto.Front.Api.ExciseStampControlPlugin.Resources;
 
 namespace Resto.Front.Api.ExciseStampControlPlugin.Service.Project
 {
-    internal class Validate : Interfaces.IValidate
+    internal class Validate : IValidate
     {
         private readonly ILog _log;
-        private readonly Interfaces.ISettingsService _settingsService;
+        private readonly ISettingsService _settingsService;
 
-        public Validate(Interfaces.ISettingsService settings, IPluginContextWrapper pluginContext)
+        public Validate(ISettingsService settings, IPluginContextWrapper pluginContext)
         {
             _log = pluginContext.Log;
             _settingsService = settings;
